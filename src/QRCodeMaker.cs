@@ -68,7 +68,10 @@ namespace TalreRo
 
         public void SaveToFileBMP(Bitmap qrcode, string filePath, double codeSize)
         {
-            int Pixel = Cm2Pixel(codeSize, qrcode.HorizontalResolution);
+            // The resolution the bitmap is drawn at: libgdiplus reports 0 dpi for a new bitmap itself.
+            float dpi;
+            using (Graphics g = Graphics.FromImage(qrcode)) dpi = g.DpiX;
+            int Pixel = Cm2Pixel(codeSize, dpi);
             Bitmap bmp;
             // A codeSize of 0 saves the bitmap unscaled at its own pixel size.
             if (codeSize != 0)
