@@ -51,8 +51,8 @@ namespace TalreRo
             using (QRCodeGenerator qrGenerator = new QRCodeGenerator())
             {
                 // Texts shorter than 180 characters are pinned to version 9 so short codes keep
-                // one fixed module grid; -1 leaves the version to QRCoder.
-                int ForceVerNo = (_stringToEncode.Length < 180) ? 9 : -1;
+                // one fixed module grid, where version 9 holds them at the level; -1 leaves the version to QRCoder.
+                int ForceVerNo = (_stringToEncode.Length < 180 && qrGenerator.CreateQrCode(_stringToEncode, GetEccLevel()).Version <= 9) ? 9 : -1;
                 byte[] buffer = ASCIIEncoding.ASCII.GetBytes(_stringToEncode);
                 using (QRCodeData qrCodeData = qrGenerator.CreateQrCode(_stringToEncode, GetEccLevel(), false, false, QRCodeGenerator.EciMode.Default, ForceVerNo))
                 {
@@ -80,6 +80,8 @@ namespace TalreRo
                 bmp = qrcode;
 
             bmp.Save(filePath, System.Drawing.Imaging.ImageFormat.Bmp);
+            if (bmp != qrcode)
+                bmp.Dispose();
 
         }
 

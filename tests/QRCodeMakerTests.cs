@@ -45,6 +45,8 @@ public class QRCodeMakerTests
         }
         using (Bitmap bmp = Create(new string('A', 200), "M", 2))
             Assert.NotEqual(106, bmp.Width);
+        using (Bitmap bmp = Create(new string('a', 150), "H", 2))
+            Assert.NotEqual(106, bmp.Width);
     }
 
     [Fact]
