@@ -2,7 +2,6 @@ using QRCoder;
 using System;
 using System.Drawing;
 using System.Runtime.InteropServices;
-using System.Text;
 
 namespace TalreRo
 {
@@ -53,7 +52,6 @@ namespace TalreRo
                 // Texts shorter than 180 characters are pinned to version 9 so short codes keep
                 // one fixed module grid, where version 9 holds them at the level; -1 leaves the version to QRCoder.
                 int ForceVerNo = (_stringToEncode.Length < 180 && qrGenerator.CreateQrCode(_stringToEncode, GetEccLevel()).Version <= 9) ? 9 : -1;
-                byte[] buffer = ASCIIEncoding.ASCII.GetBytes(_stringToEncode);
                 using (QRCodeData qrCodeData = qrGenerator.CreateQrCode(_stringToEncode, GetEccLevel(), false, false, QRCodeGenerator.EciMode.Default, ForceVerNo))
                 {
                     using (QRCode qrCode = new QRCode(qrCodeData))
@@ -61,7 +59,7 @@ namespace TalreRo
                         bmp = qrCode.GetGraphic(pixelPerModule, "black", "white", false);
                     }
                 }
-            };
+            }
             return bmp;
 
         }
