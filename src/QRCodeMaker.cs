@@ -86,10 +86,10 @@ namespace TalreRo
         private int Cm2Pixel(Double codeSize, float horizontalResolution)
         {
 
-            Double inch2cm = 0.3937007874016;
+            Double cm2inch = 0.3937007874016;
             // Worked example: at 96 dpi with codeSize 500, 96 × 0.3937007874016 × 500 / 100 ≈
             // 188.98, which rounds to 189 pixels per side.
-            Double Pixel = horizontalResolution * inch2cm * codeSize / 100;
+            Double Pixel = horizontalResolution * cm2inch * codeSize / 100;
             Pixel = Math.Round(Pixel, 0);
             return Convert.ToInt32(Pixel);
         }
